@@ -1074,4 +1074,229 @@ internal partial class Module1 {
     internal static unsafe AFX_MSGMAP* MainGetMessageMap(CMain* self) {
         return awp();
     }
+
+    internal static bool ScreenCerrada;
+
+    internal static bool SoloUna;
+
+    internal static bool Salir;
+
+    /// <summary>
+    /// Handle of the Bluetooth helper process, ended when the Bluetooth dialog is destroyed.
+    /// </summary>
+    internal static unsafe void* ProcesoBT;
+
+    /// <summary>
+    /// The main dialog. Its byte 400 is set while the full-screen show is on.
+    /// </summary>
+    internal static unsafe CMain* Main;
+
+    /// <summary>
+    /// The full-screen view of the primary monitor. The views of the other monitors are created with
+    /// it as parent, so destroying it ends the whole show.
+    /// </summary>
+    internal static unsafe CWnd* CPrin;
+
+    private static unsafe AFX_MSGMAP* blueToothMessageMap;
+
+    private static unsafe AFX_MSGMAP* fotoMessageMap;
+
+    private static unsafe AFX_MSGMAP* fullScreenMessageMap;
+
+    private static unsafe AFX_MSGMAP* listDevicesMessageMap;
+
+    private static unsafe AFX_MSGMAP* loginMessageMap;
+
+    private static unsafe AFX_MSGMAP* mainMessageMap;
+
+    /// <summary>
+    /// Copies cuantos characters from origen + desde to destino. No terminator is written.
+    /// </summary>
+    internal static unsafe void Copia(sbyte* origen, sbyte* destino, int desde, int cuantos) {
+        sbyte* from = origen + desde;
+        while (cuantos > 0) {
+            *destino = *from;
+            destino++;
+            from++;
+            cuantos--;
+        }
+    }
+
+    /// <summary>
+    /// Adds one row per Bluetooth device the radio finds, with the device name as its text.
+    /// LVM_INSERTITEMW (4173) with LVIF_TEXT (1). When no device is found the list stays empty.
+    /// </summary>
+    internal static unsafe void AgregaDevicesLista(CListCtrl* lista) {
+        BLUETOOTH_DEVICE_SEARCH_PARAMS searchParams = default;
+        searchParams.dwSize = (uint)sizeof(BLUETOOTH_DEVICE_SEARCH_PARAMS);
+        searchParams.fReturnRemembered = 1;
+        searchParams.fReturnUnknown = 1;
+        searchParams.fIssueInquiry = 1;
+        searchParams.cTimeoutMultiplier = 2;
+
+        BLUETOOTH_DEVICE_INFO deviceInfo = default;
+        deviceInfo.dwSize = (uint)sizeof(BLUETOOTH_DEVICE_INFO);
+
+        void* search = BluetoothFindFirstDevice(&searchParams, &deviceInfo);
+        if (search == null) {
+            return;
+        }
+
+        int row = 0;
+        do {
+            LVITEMW item = default;
+            item.mask = 1u;
+            item.iItem = row;
+            item.pszText = deviceInfo.szName;
+            SendMessageA(*(HWND__**)((nint)lista + 32), 4173u, 0u, (nint)(&item));
+            row++;
+        } while (BluetoothFindNextDevice(search, &deviceInfo) != 0);
+
+        BluetoothFindDeviceClose(search);
+    }
+
+    /// <summary>
+    /// Frees the device list held at offset 116, following the next pointer at offset 28 of each
+    /// node, and leaves null there.
+    /// </summary>
+    internal static unsafe void arz(CBlueTooth* self) {
+        BTDevices* device = *(BTDevices**)((nint)self + 116);
+        while (device != null) {
+            BTDevices* next = *(BTDevices**)((nint)device + 28);
+            delete(device);
+            device = next;
+        }
+
+        *(BTDevices**)((nint)self + 116) = null;
+    }
+
+    /// <summary>
+    /// Copies the list's selection onto the device list: node i gets byte 13 set when row i is
+    /// selected and marca is true, and cleared otherwise. The first POSITION is LVM_GETNEXTITEM
+    /// (4108) from -1 with LVNI_SELECTED (2), plus 1.
+    /// </summary>
+    internal static unsafe void asm(CBlueTooth* self, CListCtrl* lista, bool marca) {
+        BTDevices* first = *(BTDevices**)((nint)self + 116);
+        BTDevices* device = first;
+        while (device != null) {
+            *(byte*)((nint)device + 13) = 0;
+            device = *(BTDevices**)((nint)device + 28);
+        }
+
+        __POSITION* pos = (__POSITION*)(nint)(SendMessageA(*(HWND__**)((nint)lista + 32), 4108u, 4294967295u, 2) + 1);
+        while (marca && pos != null) {
+            int index = ListGetNextSelectedItem(lista, &pos);
+            device = first;
+            while (device != null && index > 0) {
+                device = *(BTDevices**)((nint)device + 28);
+                index--;
+            }
+
+            if (device != null) {
+                *(byte*)((nint)device + 13) = 1;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Ends the login when it runs without a modal loop: its window is destroyed instead.
+    /// </summary>
+    internal static unsafe void awd(CLogin* self) {
+        bei((CWnd*)self);
+    }
+
+    /// <summary>
+    /// Copies the entries into a map that ends with a zero entry.
+    /// </summary>
+    private static unsafe AFX_MSGMAP* BuildMessageMap(params AFX_MSGMAP_ENTRY[] entries) {
+        AFX_MSGMAP_ENTRY* table = (AFX_MSGMAP_ENTRY*)bhm((uint)((entries.Length + 1) * sizeof(AFX_MSGMAP_ENTRY)));
+        for (int i = 0; i < entries.Length; i++) {
+            *(table + i) = entries[i];
+        }
+
+        AFX_MSGMAP* map = (AFX_MSGMAP*)bhm((uint)sizeof(AFX_MSGMAP));
+        map->lpEntries = table;
+        return map;
+    }
+
+    /// <summary>
+    /// CBlueTooth: WM_DESTROY (2), and WM_NOTIFY (78) NM_CLICK (-2) from list 1019.
+    /// </summary>
+    internal static unsafe AFX_MSGMAP* arx() {
+        if (blueToothMessageMap == null) {
+            blueToothMessageMap = BuildMessageMap(
+                new AFX_MSGMAP_ENTRY { nMessage = 2u, nSig = AfxSig.vv, pfn = (delegate*<CBlueTooth*, void>)&BlueToothOnDestroy },
+                new AFX_MSGMAP_ENTRY { nMessage = 78u, nCode = 4294967294u, nID = 1019u, nSig = AfxSig.notify, pfn = (delegate*<CBlueTooth*, tagNMHDR*, int*, void>)&BlueToothOnListClick });
+        }
+
+        return blueToothMessageMap;
+    }
+
+    /// <summary>
+    /// CFoto: WM_DESTROY (2).
+    /// </summary>
+    internal static unsafe AFX_MSGMAP* atp() {
+        if (fotoMessageMap == null) {
+            fotoMessageMap = BuildMessageMap(
+                new AFX_MSGMAP_ENTRY { nMessage = 2u, nSig = AfxSig.vv, pfn = (delegate*<CFoto*, void>)&FotoOnDestroy });
+        }
+
+        return fotoMessageMap;
+    }
+
+    /// <summary>
+    /// CFullScreen: WM_DESTROY (2), WM_CLOSE (16), WM_USER (1024), WM_MOUSEMOVE (512) and
+    /// WM_LBUTTONDOWN (513).
+    /// </summary>
+    internal static unsafe AFX_MSGMAP* auh() {
+        if (fullScreenMessageMap == null) {
+            fullScreenMessageMap = BuildMessageMap(
+                new AFX_MSGMAP_ENTRY { nMessage = 2u, nSig = AfxSig.vv, pfn = (delegate*<CFullScreen*, void>)&FullScreenOnDestroy },
+                new AFX_MSGMAP_ENTRY { nMessage = 16u, nSig = AfxSig.vv, pfn = (delegate*<CFullScreen*, void>)&FullScreenOnStopTimer },
+                new AFX_MSGMAP_ENTRY { nMessage = 1024u, nSig = AfxSig.lwl, pfn = (delegate*<CFullScreen*, uint, int, int>)&FullScreenOnUserMessage },
+                new AFX_MSGMAP_ENTRY { nMessage = 512u, nSig = AfxSig.vwp, pfn = (delegate*<CFullScreen*, uint, CPoint, void>)&FullScreenOnMouseEvent },
+                new AFX_MSGMAP_ENTRY { nMessage = 513u, nSig = AfxSig.vwp, pfn = (delegate*<CFullScreen*, uint, CPoint, void>)&FullScreenOnMouseEvent });
+        }
+
+        return fullScreenMessageMap;
+    }
+
+    /// <summary>
+    /// CListDevices: WM_TIMER (275), and WM_NOTIFY (78) LVN_ITEMCHANGED (-101) from list 1036.
+    /// </summary>
+    internal static unsafe AFX_MSGMAP* avg() {
+        if (listDevicesMessageMap == null) {
+            listDevicesMessageMap = BuildMessageMap(
+                new AFX_MSGMAP_ENTRY { nMessage = 275u, nSig = AfxSig.vw, pfn = (delegate*<CListDevices*, uint, void>)&ListDevicesOnTimer },
+                new AFX_MSGMAP_ENTRY { nMessage = 78u, nCode = 4294967195u, nID = 1036u, nSig = AfxSig.notify, pfn = (delegate*<CListDevices*, tagNMHDR*, int*, void>)&ListDevicesOnSelectionChanged });
+        }
+
+        return listDevicesMessageMap;
+    }
+
+    /// <summary>
+    /// CLogin: WM_TIMER (275), WM_DESTROY (2), WM_LBUTTONUP (514) and WM_CLOSE (16).
+    /// </summary>
+    internal static unsafe AFX_MSGMAP* avs() {
+        if (loginMessageMap == null) {
+            loginMessageMap = BuildMessageMap(
+                new AFX_MSGMAP_ENTRY { nMessage = 275u, nSig = AfxSig.vw, pfn = (delegate*<CLogin*, uint, void>)&LoginOnTimer },
+                new AFX_MSGMAP_ENTRY { nMessage = 2u, nSig = AfxSig.vv, pfn = (delegate*<CLogin*, void>)&LoginOnDestroy },
+                new AFX_MSGMAP_ENTRY { nMessage = 514u, nSig = AfxSig.vwp, pfn = (delegate*<CLogin*, uint, CPoint, void>)&LoginOnLButtonUp },
+                new AFX_MSGMAP_ENTRY { nMessage = 16u, nSig = AfxSig.vv, pfn = (delegate*<CLogin*, void>)&LoginOnClose });
+        }
+
+        return loginMessageMap;
+    }
+
+    /// <summary>
+    /// CMain: no entry.
+    /// </summary>
+    internal static unsafe AFX_MSGMAP* awp() {
+        if (mainMessageMap == null) {
+            mainMessageMap = BuildMessageMap();
+        }
+
+        return mainMessageMap;
+    }
 }
