@@ -82,10 +82,6 @@ internal partial class Module1 {
     private static unsafe readonly CRuntimeClass* dialogClass = (CRuntimeClass*)NativeMemory.AllocZeroed(1);
     private static unsafe readonly CRuntimeClass* wndClass = (CRuntimeClass*)NativeMemory.AllocZeroed(1);
 
-    private static unsafe Window WindowOf(CWnd* wnd) {
-        return Windows.GetValueOrDefault(*(nint*)((nint)wnd + 32));
-    }
-
     /// <summary>
     /// CDialog::Create: makes the dialog's window from the template, visible, owned by the parent's
     /// window.
@@ -164,7 +160,7 @@ internal partial class Module1 {
     /// CDialog::EndDialog: hides the window and keeps nResult as the dialog's result.
     /// </summary>
     internal static unsafe void bip(CDialog* self, int nResult) {
-        Window window = WindowOf((CWnd*)self);
+        Window window = Windows[*(nint*)((nint)self + 32)];
         window.Visible = false;
         window.Result = nResult;
     }

@@ -77,7 +77,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe int IsWindowVisible(HWND__* hWnd) {
-        return Windows.TryGetValue((nint)hWnd, out Window window) && window.Visible && !window.Destroyed ? 1 : 0;
+        return Windows.TryGetValue((nint)hWnd, out Window window) && window.Visible ? 1 : 0;
     }
 
     internal static unsafe int PostMessageA(HWND__* hWnd, uint Msg, uint wParam, int lParam) {
