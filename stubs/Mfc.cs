@@ -1,7 +1,6 @@
 // Stand-in for MFC: the class shells the module reaches by offset (every CWnd holds its window
 // handle at +32), the CWnd and CDialog calls it makes, and WndOnWndMsg, the framework's dispatch of
 // a message through a message map. Windows are the records of stubs/Windows.cs.
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 internal struct CObject {
