@@ -33,7 +33,7 @@ internal partial class Module1 {
 
     internal static unsafe int DialogCreate(CDialog* self, uint nIDTemplate, CWnd* pParentWnd) {
         // The template ID is narrowed to 16 bits, so any ID above 65535 loses its high bits.
-        return aqt(self, (ushort)nIDTemplate, pParentWnd);
+        return DialogCreateFromResource(self, (ushort)nIDTemplate, pParentWnd);
     }
 
     /// <summary>
@@ -153,7 +153,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe CRuntimeClass* AbtGetRuntimeClass() {
-        return bhg();
+        return DialogGetThisClass();
     }
 
     internal static unsafe void AbtDoDataExchange(CABT* self, CDataExchange* pDX) {
@@ -186,7 +186,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe int WndMessageBox(CWnd* self, sbyte* lpszText, sbyte* lpszCaption, uint nType) {
-        return bhq(self, lpszText, lpszCaption, nType);
+        return WndMessageBoxA(self, lpszText, lpszCaption, nType);
     }
 
     /// <summary>
@@ -258,7 +258,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe CRuntimeClass* BlueToothGetRuntimeClass() {
-        return bhg();
+        return DialogGetThisClass();
     }
 
     /// <summary>
@@ -526,7 +526,7 @@ internal partial class Module1 {
     /// with exit code 0.
     /// </summary>
     internal static unsafe void BlueToothOnDestroy(CBlueTooth* self) {
-        bhr((CWnd*)self);
+        WndOnDestroy((CWnd*)self);
         Salir = true;
         KillTimer(*(HWND__**)((nint)self + 32), 5u);
         arz(self);
@@ -648,7 +648,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe CRuntimeClass* FotoGetRuntimeClass() {
-        return bib();
+        return WndGetThisClass();
     }
 
     internal static unsafe AFX_MSGMAP* FotoGetMessageMap(CFoto* self) {
@@ -683,7 +683,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe void FotoOnDestroy(CFoto* self) {
-        bhr((CWnd*)self);
+        WndOnDestroy((CWnd*)self);
         uint image = (uint)(*(int*)((nint)self + 896));
         if (image != 0u) {
             delete(image);
@@ -710,7 +710,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe CRuntimeClass* FullScreenGetRuntimeClass() {
-        return bhg();
+        return DialogGetThisClass();
     }
 
     /// <summary>
@@ -742,13 +742,13 @@ internal partial class Module1 {
     }
 
     internal static unsafe int FullScreenOnUserMessage(CFullScreen* self, uint wp, int lp) {
-        bei(CPrin);
+        WndDestroyWindow(CPrin);
         return 0;
     }
 
     internal static unsafe void FullScreenOnStopTimer(CFullScreen* self) {
         KillTimer(*(HWND__**)((nint)self + 32), 14u);
-        bhs((CWnd*)self);
+        WndDefault((CWnd*)self);
     }
 
     /// <summary>
@@ -938,14 +938,14 @@ internal partial class Module1 {
     }
 
     internal static unsafe void FullScreenOnCommand(CFullScreen* self) {
-        bei(CPrin);
+        WndDestroyWindow(CPrin);
     }
 
     /// <summary>
     /// Timers 14 and 8 are stopped before the embedded photo at offset 116 is released.
     /// </summary>
     internal static unsafe void FullScreenOnDestroy(CFullScreen* self) {
-        bhr((CWnd*)self);
+        WndOnDestroy((CWnd*)self);
         KillTimer(*(HWND__**)((nint)self + 32), 14u);
         KillTimer(*(HWND__**)((nint)self + 32), 8u);
         FotoRelease((CFoto*)((nint)self + 116));
@@ -961,15 +961,15 @@ internal partial class Module1 {
     }
 
     internal static unsafe int FullScreenForwardMessage(CFullScreen* self, uint message, uint wParam, int lParam) {
-        return bik((CWnd*)self, message, wParam, lParam);
+        return WndDefWindowProcA((CWnd*)self, message, wParam, lParam);
     }
 
     internal static unsafe void FullScreenOnMouseEvent(CFullScreen* self, uint nFlags, CPoint point) {
-        bei(CPrin);
+        WndDestroyWindow(CPrin);
     }
 
     internal static unsafe CRuntimeClass* ListDevicesGetRuntimeClass() {
-        return bhg();
+        return DialogGetThisClass();
     }
 
     internal static unsafe void ListDevicesDoDataExchange(CListDevices* self, CDataExchange* pDX) {
@@ -983,13 +983,13 @@ internal partial class Module1 {
 
     internal static unsafe void ListDevicesOnTimer(CListDevices* self, uint nIDEvent) {
         // Timer 34 fires once: it is killed before the device list is filled, so the list is
-        // filled a single time. Other timer IDs only reach bhs.
+        // filled a single time. Other timer IDs only reach WndDefault.
         if (nIDEvent == 34) {
             KillTimer(*(HWND__**)((nint)self + 32), 34u);
             AgregaDevicesLista((CListCtrl*)((nint)self + 116));
         }
 
-        bhs((CWnd*)self);
+        WndDefault((CWnd*)self);
     }
 
     internal static unsafe void ListDevicesOnSelectionChanged(CListDevices* self, tagNMHDR* pNMHDR, int* pResult) {
@@ -997,12 +997,12 @@ internal partial class Module1 {
         // control's window handle. The count is reduced to 0 or 1 before being passed with the
         // control bound to ID 1.
         int hasSelection = SendMessageA(*(HWND__**)((nint)self + 148), 4146u, 0u, 0) != 0 ? 1 : 0;
-        bin((CWnd*)((nint)self + 200), hasSelection);
+        WndEnableWindow((CWnd*)((nint)self + 200), hasSelection);
         *pResult = 0;
     }
 
     internal static unsafe CRuntimeClass* LoginGetRuntimeClass() {
-        return bhg();
+        return DialogGetThisClass();
     }
 
     internal static unsafe void LoginDoDataExchange(CLogin* self, CDataExchange* pDX) {
@@ -1017,21 +1017,21 @@ internal partial class Module1 {
     }
 
     internal static unsafe void LoginOnTimer(CLogin* self, uint nIDEvent) {
-        // The timer ID is stored at offset 228. The flag at 232 chooses between awd and bip with
-        // 0, the same choice as in LoginOnClose.
+        // The timer ID is stored at offset 228. The flag at 232 chooses between awd and
+        // DialogEndDialog with 0, the same choice as in LoginOnClose.
         if ((int)nIDEvent == *(int*)((nint)self + 228)) {
             if (*(byte*)((nint)self + 232) != 0) {
                 awd(self);
             } else {
-                bip((CDialog*)self, 0);
+                DialogEndDialog((CDialog*)self, 0);
             }
         }
 
-        bhs((CWnd*)self);
+        WndDefault((CWnd*)self);
     }
 
     internal static unsafe void LoginOnDestroy(CLogin* self) {
-        bhr((CWnd*)self);
+        WndOnDestroy((CWnd*)self);
         int timerId = *(int*)((nint)self + 228);
         // Only a positive ID was ever started. Zeroing it makes a second destroy skip KillTimer.
         if (timerId > 0) {
@@ -1046,14 +1046,14 @@ internal partial class Module1 {
     internal static unsafe void LoginOnLButtonUp(CLogin* self, uint nFlags, CPoint point) {
         *(sbyte*)((nint)self + 208) = 0;
         ReleaseCapture();
-        bhs((CWnd*)self);
+        WndDefault((CWnd*)self);
     }
 
     internal static unsafe void LoginOnClose(CLogin* self) {
         if (*(byte*)((nint)self + 232) != 0) {
             awd(self);
         } else {
-            bip((CDialog*)self, 0);
+            DialogEndDialog((CDialog*)self, 0);
         }
     }
 
@@ -1062,7 +1062,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe CRuntimeClass* MainGetRuntimeClass() {
-        return bhg();
+        return DialogGetThisClass();
     }
 
     internal static unsafe void MainDoDataExchange(CMain* self, CDataExchange* pDX) {
@@ -1202,7 +1202,7 @@ internal partial class Module1 {
     /// Ends the login when it runs without a modal loop: its window is destroyed instead.
     /// </summary>
     internal static unsafe void awd(CLogin* self) {
-        bei((CWnd*)self);
+        WndDestroyWindow((CWnd*)self);
     }
 
     /// <summary>

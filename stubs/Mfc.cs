@@ -82,10 +82,10 @@ internal partial class Module1 {
     private static unsafe readonly CRuntimeClass* wndClass = (CRuntimeClass*)NativeMemory.AllocZeroed(1);
 
     /// <summary>
-    /// CDialog::Create: makes the dialog's window from the template, visible, owned by the parent's
-    /// window.
+    /// CDialog::Create with the template's ID as its resource name: makes the dialog's window from
+    /// the template, visible, owned by the parent's window.
     /// </summary>
-    internal static unsafe int aqt(CDialog* self, ushort nIDTemplate, CWnd* pParentWnd) {
+    internal static unsafe int DialogCreateFromResource(CDialog* self, ushort nIDTemplate, CWnd* pParentWnd) {
         nint parent = pParentWnd != null ? *(nint*)((nint)pParentWnd + 32) : 0;
         *(nint*)((nint)self + 32) = NewWindow(new Window { Template = nIDTemplate, Parent = parent });
         return 1;
@@ -108,23 +108,24 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// RUNTIME_CLASS(CDialog).
+    /// CDialog::GetThisClass, which RUNTIME_CLASS(CDialog) gives.
     /// </summary>
-    internal static unsafe CRuntimeClass* bhg() {
+    internal static unsafe CRuntimeClass* DialogGetThisClass() {
         return dialogClass;
     }
 
     /// <summary>
-    /// RUNTIME_CLASS(CWnd).
+    /// CWnd::GetThisClass, which RUNTIME_CLASS(CWnd) gives.
     /// </summary>
-    internal static unsafe CRuntimeClass* bib() {
+    internal static unsafe CRuntimeClass* WndGetThisClass() {
         return wndClass;
     }
 
     /// <summary>
-    /// CWnd::MessageBox: shows the caption and text on standard output and answers IDOK.
+    /// CWnd::MessageBox, named MessageBoxA in an ANSI build: shows the caption and text on standard
+    /// output and answers IDOK.
     /// </summary>
-    internal static unsafe int bhq(CWnd* self, sbyte* lpszText, sbyte* lpszCaption, uint nType) {
+    internal static unsafe int WndMessageBoxA(CWnd* self, sbyte* lpszText, sbyte* lpszCaption, uint nType) {
         System.Console.WriteLine($"[{new string(lpszCaption)}] {new string(lpszText)}");
         return 1;
     }
@@ -132,33 +133,33 @@ internal partial class Module1 {
     /// <summary>
     /// CWnd::OnDestroy.
     /// </summary>
-    internal static unsafe void bhr(CWnd* self) {
+    internal static unsafe void WndOnDestroy(CWnd* self) {
     }
 
     /// <summary>
     /// CWnd::Default.
     /// </summary>
-    internal static unsafe void bhs(CWnd* self) {
+    internal static unsafe void WndDefault(CWnd* self) {
     }
 
     /// <summary>
-    /// CWnd::DefWindowProc.
+    /// CWnd::DefWindowProc, named DefWindowProcA in an ANSI build.
     /// </summary>
-    internal static unsafe int bik(CWnd* self, uint message, uint wParam, int lParam) {
+    internal static unsafe int WndDefWindowProcA(CWnd* self, uint message, uint wParam, int lParam) {
         return 0;
     }
 
     /// <summary>
     /// CWnd::EnableWindow.
     /// </summary>
-    internal static unsafe int bin(CWnd* self, int bEnable) {
+    internal static unsafe int WndEnableWindow(CWnd* self, int bEnable) {
         return EnableWindow(*(HWND__**)((nint)self + 32), bEnable);
     }
 
     /// <summary>
     /// CDialog::EndDialog: hides the window and keeps nResult as the dialog's result.
     /// </summary>
-    internal static unsafe void bip(CDialog* self, int nResult) {
+    internal static unsafe void DialogEndDialog(CDialog* self, int nResult) {
         Window window = Windows[*(nint*)((nint)self + 32)];
         window.Visible = false;
         window.Result = nResult;
@@ -167,7 +168,7 @@ internal partial class Module1 {
     /// <summary>
     /// CWnd::DestroyWindow: destroys the window and every window it owns.
     /// </summary>
-    internal static unsafe int bei(CWnd* self) {
+    internal static unsafe int WndDestroyWindow(CWnd* self) {
         nint handle = *(nint*)((nint)self + 32);
         if (!Windows.ContainsKey(handle)) {
             return 0;
