@@ -5,7 +5,7 @@ internal static class Example {
         Module1.DevicesInRange.Add(new BluetoothDevice { Name = "Phone", ClassOfDevice = 0x20C });
         Module1.DevicesInRange.Add(new BluetoothDevice { Name = "Headset", ClassOfDevice = 0x404 });
 
-        CListDevices* dialog = (CListDevices*)Module1.bhm((uint)sizeof(CListDevices));
+        CListDevices* dialog = (CListDevices*)Module1.OperatorNew((uint)sizeof(CListDevices));
         Module1.DialogCreate((CDialog*)dialog, 100u, null);
         CDataExchange exchange = new CDataExchange { m_pDlgWnd = (CWnd*)dialog };
         Module1.ListDevicesDoDataExchange(dialog, &exchange);

@@ -706,7 +706,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe sbyte* strstr(sbyte* _Str, sbyte* _SubStr) {
-        return bkz(_Str, _SubStr);
+        return CrtStrstr(_Str, _SubStr);
     }
 
     internal static unsafe CRuntimeClass* FullScreenGetRuntimeClass() {
@@ -766,28 +766,28 @@ internal partial class Module1 {
 
         // Each work buffer has 20 spare bytes beyond its source length, leaving room for the
         // terminator.
-        sbyte* source = (sbyte*)bhm((uint)(int)(end - origenx + 20));
+        sbyte* source = (sbyte*)OperatorNew((uint)(int)(end - origenx + 20));
 
         end = divisoresx;
         while (*end != 0) {
             end++;
         }
 
-        sbyte* divisor = (sbyte*)bhm((uint)(int)(end - divisoresx + 20));
+        sbyte* divisor = (sbyte*)OperatorNew((uint)(int)(end - divisoresx + 20));
 
         end = origenx;
         while (*end != 0) {
             end++;
         }
 
-        sbyte* rest = (sbyte*)bhm((uint)(int)(end - origenx + 20));
+        sbyte* rest = (sbyte*)OperatorNew((uint)(int)(end - origenx + 20));
 
         end = origenx;
         while (*end != 0) {
             end++;
         }
 
-        sbyte* head = (sbyte*)bhm((uint)(int)(end - origenx + 20));
+        sbyte* head = (sbyte*)OperatorNew((uint)(int)(end - origenx + 20));
 
         sbyte* cursor = source;
         while (*cursor != 0) {
@@ -1209,12 +1209,12 @@ internal partial class Module1 {
     /// Copies the entries into a map that ends with a zero entry.
     /// </summary>
     private static unsafe AFX_MSGMAP* BuildMessageMap(params AFX_MSGMAP_ENTRY[] entries) {
-        AFX_MSGMAP_ENTRY* table = (AFX_MSGMAP_ENTRY*)bhm((uint)((entries.Length + 1) * sizeof(AFX_MSGMAP_ENTRY)));
+        AFX_MSGMAP_ENTRY* table = (AFX_MSGMAP_ENTRY*)OperatorNew((uint)((entries.Length + 1) * sizeof(AFX_MSGMAP_ENTRY)));
         for (int i = 0; i < entries.Length; i++) {
             *(table + i) = entries[i];
         }
 
-        AFX_MSGMAP* map = (AFX_MSGMAP*)bhm((uint)sizeof(AFX_MSGMAP));
+        AFX_MSGMAP* map = (AFX_MSGMAP*)OperatorNew((uint)sizeof(AFX_MSGMAP));
         map->lpEntries = table;
         return map;
     }

@@ -83,9 +83,10 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// strstr: the first occurrence of subStr in str, or null.
+    /// The C runtime's strstr, on constant strings, which the C++ overload strstr calls: the first
+    /// occurrence of subStr in str, or null.
     /// </summary>
-    internal static unsafe sbyte* bkz(sbyte* str, sbyte* subStr) {
+    internal static unsafe sbyte* CrtStrstr(sbyte* str, sbyte* subStr) {
         for (sbyte* start = str; ; start++) {
             sbyte* a = start;
             sbyte* b = subStr;
@@ -107,7 +108,7 @@ internal partial class Module1 {
     /// <summary>
     /// C++ operator new: a zeroed block.
     /// </summary>
-    internal static unsafe void* bhm(uint size) {
+    internal static unsafe void* OperatorNew(uint size) {
         return NativeMemory.AllocZeroed(size);
     }
 

@@ -9,11 +9,11 @@ public unsafe class JobTests {
     private const int InsufficientBuffer = -2147024774;
 
     private static T* New<T>() where T : unmanaged {
-        return (T*)Module1.bhm((uint)sizeof(T));
+        return (T*)Module1.OperatorNew((uint)sizeof(T));
     }
 
     private static sbyte* Text(string text, int size = 64) {
-        sbyte* buffer = (sbyte*)Module1.bhm((uint)size);
+        sbyte* buffer = (sbyte*)Module1.OperatorNew((uint)size);
         for (int i = 0; i < text.Length; i++) {
             *(buffer + i) = (sbyte)text[i];
         }
