@@ -275,7 +275,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe AFX_MSGMAP* BlueToothGetMessageMap(CBlueTooth* self) {
-        return arx();
+        return BlueToothGetThisMessageMap();
     }
 
     /// <summary>
@@ -529,7 +529,7 @@ internal partial class Module1 {
         WndOnDestroy((CWnd*)self);
         Salir = true;
         KillTimer(*(HWND__**)((nint)self + 32), 5u);
-        arz(self);
+        BlueToothFreeDevices(self);
         TerminateProcess(ProcesoBT, 0u);
     }
 
@@ -552,7 +552,7 @@ internal partial class Module1 {
 
     internal static unsafe void BlueToothOnListClick(CBlueTooth* self, tagNMHDR* pNMHDR, int* pResult) {
         *pResult = 0;
-        asm(self, (CListCtrl*)((nint)self + 288), true);
+        BlueToothMarkSelected(self, (CListCtrl*)((nint)self + 288), true);
     }
 
     internal static unsafe void GdiplusFree(void* in_pVoid) {
@@ -652,7 +652,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe AFX_MSGMAP* FotoGetMessageMap(CFoto* self) {
-        return atp();
+        return FotoGetThisMessageMap();
     }
 
     /// <summary>
@@ -738,7 +738,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe AFX_MSGMAP* FullScreenGetMessageMap(CFullScreen* self) {
-        return auh();
+        return FullScreenGetThisMessageMap();
     }
 
     internal static unsafe int FullScreenOnUserMessage(CFullScreen* self, uint wp, int lp) {
@@ -978,7 +978,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe AFX_MSGMAP* ListDevicesGetMessageMap(CListDevices* self) {
-        return avg();
+        return ListDevicesGetThisMessageMap();
     }
 
     internal static unsafe void ListDevicesOnTimer(CListDevices* self, uint nIDEvent) {
@@ -1010,18 +1010,18 @@ internal partial class Module1 {
     }
 
     internal static unsafe AFX_MSGMAP* LoginGetMessageMap(CLogin* self) {
-        return avs();
+        return LoginGetThisMessageMap();
     }
 
     internal static unsafe void LoginIgnoredHandler(CLogin* self) {
     }
 
     internal static unsafe void LoginOnTimer(CLogin* self, uint nIDEvent) {
-        // The timer ID is stored at offset 228. The flag at 232 chooses between awd and
-        // DialogEndDialog with 0, the same choice as in LoginOnClose.
+        // The timer ID is stored at offset 228. The flag at 232 chooses between LoginEndModeless
+        // and DialogEndDialog with 0, the same choice as in LoginOnClose.
         if ((int)nIDEvent == *(int*)((nint)self + 228)) {
             if (*(byte*)((nint)self + 232) != 0) {
-                awd(self);
+                LoginEndModeless(self);
             } else {
                 DialogEndDialog((CDialog*)self, 0);
             }
@@ -1051,7 +1051,7 @@ internal partial class Module1 {
 
     internal static unsafe void LoginOnClose(CLogin* self) {
         if (*(byte*)((nint)self + 232) != 0) {
-            awd(self);
+            LoginEndModeless(self);
         } else {
             DialogEndDialog((CDialog*)self, 0);
         }
@@ -1072,7 +1072,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe AFX_MSGMAP* MainGetMessageMap(CMain* self) {
-        return awp();
+        return MainGetThisMessageMap();
     }
 
     internal static bool ScreenCerrada;
@@ -1159,7 +1159,7 @@ internal partial class Module1 {
     /// Frees the device list held at offset 116, following the next pointer at offset 28 of each
     /// node, and leaves null there.
     /// </summary>
-    internal static unsafe void arz(CBlueTooth* self) {
+    internal static unsafe void BlueToothFreeDevices(CBlueTooth* self) {
         BTDevices* device = *(BTDevices**)((nint)self + 116);
         while (device != null) {
             BTDevices* next = *(BTDevices**)((nint)device + 28);
@@ -1175,7 +1175,7 @@ internal partial class Module1 {
     /// selected and marca is true, and cleared otherwise. The first POSITION is LVM_GETNEXTITEM
     /// (4108) from -1 with LVNI_SELECTED (2), plus 1.
     /// </summary>
-    internal static unsafe void asm(CBlueTooth* self, CListCtrl* lista, bool marca) {
+    internal static unsafe void BlueToothMarkSelected(CBlueTooth* self, CListCtrl* lista, bool marca) {
         BTDevices* first = *(BTDevices**)((nint)self + 116);
         BTDevices* device = first;
         while (device != null) {
@@ -1201,7 +1201,7 @@ internal partial class Module1 {
     /// <summary>
     /// Ends the login when it runs without a modal loop: its window is destroyed instead.
     /// </summary>
-    internal static unsafe void awd(CLogin* self) {
+    internal static unsafe void LoginEndModeless(CLogin* self) {
         WndDestroyWindow((CWnd*)self);
     }
 
@@ -1222,7 +1222,7 @@ internal partial class Module1 {
     /// <summary>
     /// CBlueTooth: WM_DESTROY (2), and WM_NOTIFY (78) NM_CLICK (-2) from list 1019.
     /// </summary>
-    internal static unsafe AFX_MSGMAP* arx() {
+    internal static unsafe AFX_MSGMAP* BlueToothGetThisMessageMap() {
         if (blueToothMessageMap == null) {
             blueToothMessageMap = BuildMessageMap(
                 new AFX_MSGMAP_ENTRY { nMessage = 2u, nSig = AfxSig.vv, pfn = (delegate*<CBlueTooth*, void>)&BlueToothOnDestroy },
@@ -1235,7 +1235,7 @@ internal partial class Module1 {
     /// <summary>
     /// CFoto: WM_DESTROY (2).
     /// </summary>
-    internal static unsafe AFX_MSGMAP* atp() {
+    internal static unsafe AFX_MSGMAP* FotoGetThisMessageMap() {
         if (fotoMessageMap == null) {
             fotoMessageMap = BuildMessageMap(
                 new AFX_MSGMAP_ENTRY { nMessage = 2u, nSig = AfxSig.vv, pfn = (delegate*<CFoto*, void>)&FotoOnDestroy });
@@ -1248,7 +1248,7 @@ internal partial class Module1 {
     /// CFullScreen: WM_DESTROY (2), WM_CLOSE (16), WM_USER (1024), WM_MOUSEMOVE (512) and
     /// WM_LBUTTONDOWN (513).
     /// </summary>
-    internal static unsafe AFX_MSGMAP* auh() {
+    internal static unsafe AFX_MSGMAP* FullScreenGetThisMessageMap() {
         if (fullScreenMessageMap == null) {
             fullScreenMessageMap = BuildMessageMap(
                 new AFX_MSGMAP_ENTRY { nMessage = 2u, nSig = AfxSig.vv, pfn = (delegate*<CFullScreen*, void>)&FullScreenOnDestroy },
@@ -1264,7 +1264,7 @@ internal partial class Module1 {
     /// <summary>
     /// CListDevices: WM_TIMER (275), and WM_NOTIFY (78) LVN_ITEMCHANGED (-101) from list 1036.
     /// </summary>
-    internal static unsafe AFX_MSGMAP* avg() {
+    internal static unsafe AFX_MSGMAP* ListDevicesGetThisMessageMap() {
         if (listDevicesMessageMap == null) {
             listDevicesMessageMap = BuildMessageMap(
                 new AFX_MSGMAP_ENTRY { nMessage = 275u, nSig = AfxSig.vw, pfn = (delegate*<CListDevices*, uint, void>)&ListDevicesOnTimer },
@@ -1277,7 +1277,7 @@ internal partial class Module1 {
     /// <summary>
     /// CLogin: WM_TIMER (275), WM_DESTROY (2), WM_LBUTTONUP (514) and WM_CLOSE (16).
     /// </summary>
-    internal static unsafe AFX_MSGMAP* avs() {
+    internal static unsafe AFX_MSGMAP* LoginGetThisMessageMap() {
         if (loginMessageMap == null) {
             loginMessageMap = BuildMessageMap(
                 new AFX_MSGMAP_ENTRY { nMessage = 275u, nSig = AfxSig.vw, pfn = (delegate*<CLogin*, uint, void>)&LoginOnTimer },
@@ -1292,7 +1292,7 @@ internal partial class Module1 {
     /// <summary>
     /// CMain: no entry.
     /// </summary>
-    internal static unsafe AFX_MSGMAP* awp() {
+    internal static unsafe AFX_MSGMAP* MainGetThisMessageMap() {
         if (mainMessageMap == null) {
             mainMessageMap = BuildMessageMap();
         }
