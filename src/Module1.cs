@@ -74,9 +74,8 @@ internal partial class Module1 {
             uint available = cchDest - destLength;
             sbyte* dest = pszDest + (int)destLength;
             sbyte* src = pszSrc;
-            // This always wraps to 2147483647, because destLength + (cchDest - destLength -
-            // cchDest) is zero. It acts only as an upper bound on the copy.
-            uint maxCopy = destLength + (available - cchDest) + 2147483647u;
+            // STRSAFE_MAX_CCH, an upper bound on the copy.
+            uint maxCopy = 2147483647u;
             int copyResult = 0;
 
             while (available != 0u && maxCopy != 0u && *src != 0) {
@@ -161,18 +160,10 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// SM_DIGITIZER (94). Mask 0xC0 tests the NID_READY and NID_MULTI_INPUT bits, and only the low
-    /// byte of the metric is kept.
+    /// SM_DIGITIZER (94). Mask 0xC0 tests the NID_READY and NID_MULTI_INPUT bits.
     /// </summary>
     internal static bool EsTouch() {
-        int result;
-        if (((byte)GetSystemMetrics(94) & 192) != 0) {
-            result = 1;
-        } else {
-            result = 0;
-        }
-
-        return result != 0;
+        return (GetSystemMetrics(94) & 192) != 0;
     }
 
     internal static unsafe void AbtIgnoredHandler(CABT* self) {
@@ -210,8 +201,7 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe int ListGetNextSelectedItem(CListCtrl* self, __POSITION** pos) {
         int index = *(int*)pos - 1;
-        HWND__* listHandle = *(HWND__**)((nint)self + 32);
-        *(int*)pos = SendMessageA(listHandle, 4108u, (uint)index, 2) + 1;
+        *(int*)pos = SendMessageA(*(HWND__**)((nint)self + 32), 4108u, (uint)index, 2) + 1;
         return index;
     }
 
@@ -565,30 +555,20 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe Gdiplus.Status GraphicsSetInterpolationMode(Gdiplus.Graphics* self, Gdiplus.InterpolationMode interpolationMode) {
         Gdiplus.Status status = GdipSetInterpolationMode(*(int*)self, interpolationMode);
-        Gdiplus.Status result;
-
         if (status != Gdiplus.Status.Ok) {
             *(int*)((nint)self + 4) = (int)status;
-            result = status;
-        } else {
-            result = Gdiplus.Status.Ok;
         }
 
-        return result;
+        return status;
     }
 
     internal static unsafe Gdiplus.Status GraphicsSetSmoothingMode(Gdiplus.Graphics* self, Gdiplus.SmoothingMode smoothingMode) {
         Gdiplus.Status status = GdipSetSmoothingMode(*(int*)self, smoothingMode);
-        Gdiplus.Status result;
-
         if (status != Gdiplus.Status.Ok) {
             *(int*)((nint)self + 4) = (int)status;
-            result = status;
-        } else {
-            result = Gdiplus.Status.Ok;
         }
 
-        return result;
+        return status;
     }
 
     internal static unsafe Gdiplus.Status GraphicsDrawImage(Gdiplus.Graphics* self, Gdiplus.Image* image, int x, int y, int width, int height) {
@@ -602,16 +582,11 @@ internal partial class Module1 {
         }
 
         Gdiplus.Status status = GdipDrawImageRectI(*(int*)self, nativeImage, x, y, width, height);
-        Gdiplus.Status result;
-
         if (status != Gdiplus.Status.Ok) {
             *(int*)((nint)self + 4) = (int)status;
-            result = status;
-        } else {
-            result = Gdiplus.Status.Ok;
         }
 
-        return result;
+        return status;
     }
 
     /// <summary>
@@ -619,32 +594,21 @@ internal partial class Module1 {
     /// offset 8, where Bitmap keeps its last status.
     /// </summary>
     internal static unsafe Gdiplus.Status BitmapGetHBITMAP(Gdiplus.Bitmap* self, Gdiplus.Color* colorBackground, HBITMAP__** hbmReturn) {
-        uint argb = *(uint*)colorBackground;
-        Gdiplus.Status status = GdipCreateHBITMAPFromBitmap(*(int*)((nint)self + 4), hbmReturn, argb);
-        Gdiplus.Status result;
-
+        Gdiplus.Status status = GdipCreateHBITMAPFromBitmap(*(int*)((nint)self + 4), hbmReturn, *(uint*)colorBackground);
         if (status != Gdiplus.Status.Ok) {
             *(int*)((nint)self + 8) = (int)status;
-            result = status;
-        } else {
-            result = Gdiplus.Status.Ok;
         }
 
-        return result;
+        return status;
     }
 
     internal static unsafe Gdiplus.Status BitmapGetHICON(Gdiplus.Bitmap* self, HICON__** hicon) {
         Gdiplus.Status status = GdipCreateHICONFromBitmap(*(int*)((nint)self + 4), hicon);
-        Gdiplus.Status result;
-
         if (status != Gdiplus.Status.Ok) {
             *(int*)((nint)self + 8) = (int)status;
-            result = status;
-        } else {
-            result = Gdiplus.Status.Ok;
         }
 
-        return result;
+        return status;
     }
 
     internal static unsafe CRuntimeClass* FotoGetRuntimeClass() {
@@ -766,28 +730,28 @@ internal partial class Module1 {
 
         // Each work buffer has 20 spare bytes beyond its source length, leaving room for the
         // terminator.
-        sbyte* source = (sbyte*)OperatorNew((uint)(int)(end - origenx + 20));
+        sbyte* source = (sbyte*)OperatorNew((uint)(end - origenx + 20));
 
         end = divisoresx;
         while (*end != 0) {
             end++;
         }
 
-        sbyte* divisor = (sbyte*)OperatorNew((uint)(int)(end - divisoresx + 20));
+        sbyte* divisor = (sbyte*)OperatorNew((uint)(end - divisoresx + 20));
 
         end = origenx;
         while (*end != 0) {
             end++;
         }
 
-        sbyte* rest = (sbyte*)OperatorNew((uint)(int)(end - origenx + 20));
+        sbyte* rest = (sbyte*)OperatorNew((uint)(end - origenx + 20));
 
         end = origenx;
         while (*end != 0) {
             end++;
         }
 
-        sbyte* head = (sbyte*)OperatorNew((uint)(int)(end - origenx + 20));
+        sbyte* head = (sbyte*)OperatorNew((uint)(end - origenx + 20));
 
         sbyte* cursor = source;
         while (*cursor != 0) {
