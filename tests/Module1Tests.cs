@@ -4,7 +4,7 @@ using Xunit;
 // The stand-ins keep the host's state in static tables, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public unsafe class JobTests {
+public unsafe class Module1Tests {
     private const int InvalidArgument = -2147024809;
     private const int InsufficientBuffer = -2147024774;
 
@@ -168,7 +168,7 @@ public unsafe class JobTests {
             Assert.Equal(1, Module1.KillScreenSaverFunc((HWND__*)handle, 0));
         }
 
-        Assert.Equal(((uint)16, (uint)0, 0), Assert.Single(first.Posted));
+        Assert.Equal((16u, 0u, 0), Assert.Single(first.Posted));
         Assert.Empty(hidden.Posted);
         Assert.Single(second.Posted);
         Assert.True(Module1.ScreenCerrada);
